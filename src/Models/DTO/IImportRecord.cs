@@ -1,0 +1,7 @@
+namespace Administration.Data.Models.DTO
+{
+    public interface IImportRecord
+    {
+        string GetOrganisationReference();
+    }
+}
