@@ -46,6 +46,12 @@ namespace Administration.Data.Services
             _logger = log;
         }
 
+        static ImportExportService()
+        {
+            // ExcelDataReader needs the code page encodings (such as 1252) for every workbook it reads.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// Reads the first worksheet into records of T by matching header names to property names,
         /// then validates every row against the tenant languages.
@@ -414,6 +420,14 @@ namespace Administration.Data.Services
         {
             var groupDictionary = new Dictionary<Guid, Guid?>();
 
+            // Resolves the organisation role the way group roles are resolved below.
+            var organisationRoles = await _roleDataService.GetRoles(userRecord.OrganisationId);
+            foreach (var language in languages)
+            {
+                userRecord.RoleId = organisationRoles.Where(x => x.Name[language.Name] == userRecord.OrganisationRole).FirstOrDefault()?.RoleId ?? Guid.Empty;
+                if (userRecord.RoleId != Guid.Empty) break;
+            }
+
             int i = 1;
             while (true)
             {
@@ -443,16 +457,13 @@ namespace Administration.Data.Services
                             if (roleId.HasValue) break;
                         }
 
-                        if (groupId != null)
-                        {
-                            // Dictionary.Add throws if the same group appears twice in one row,
-                            // which surfaces as the generic validation error.
-                            groupDictionary.Add((Guid)groupId, roleId);
-                        }
-                        else
-                        {
-                            validationResult.ValidationErrors.Add("Group reference " + groupReference + " doesn't relate to any groups");
-                        }
+                        // Dictionary.Add throws if the same group appears twice in one row,
+                        // which surfaces as the generic validation error.
+                        groupDictionary.Add((Guid)groupId, roleId);
+                    }
+                    else
+                    {
+                        validationResult.ValidationErrors.Add("Group reference " + groupReference + " doesn't relate to any groups");
                     }
                 }
                 i++;
