@@ -27,7 +27,7 @@ namespace ExcelDataReader
             reader.Reset();
             do
             {
-                var tableConfiguration = configuration?.ConfigureDataTable?.Invoke(reader) ?? new ExcelDataTableConfiguration();
+                var tableConfiguration = configuration.ConfigureDataTable?.Invoke(reader) ?? new ExcelDataTableConfiguration();
                 var table = new DataTable(reader.Name);
                 var headerPending = tableConfiguration.UseHeaderRow;
 
@@ -48,7 +48,7 @@ namespace ExcelDataReader
                     var values = new object[table.Columns.Count];
                     for (int i = 0; i < values.Length; i++)
                     {
-                        values[i] = i < reader.FieldCount ? reader.GetValue(i) ?? DBNull.Value : DBNull.Value;
+                        values[i] = reader.GetValue(i) ?? DBNull.Value;
                     }
                     table.Rows.Add(values);
                 }
