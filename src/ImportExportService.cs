@@ -371,11 +371,11 @@ namespace Administration.Data.Services
                     {
                         // Assumes every translated property is non-null; a null value throws here
                         // and is caught below as a generic validation error.
-                        var tranlation = (TranslatedProperty)property.GetValue(record);
+                        var translation = (TranslatedProperty)property.GetValue(record);
                         foreach (var lang in languages)
                         {
                             // Ensure translation exists for each supported language
-                            if (!tranlation.ContainsKey(lang.Name) || string.IsNullOrEmpty(tranlation[lang.Name]))
+                            if (!translation.ContainsKey(lang.Name) || string.IsNullOrEmpty(translation[lang.Name]))
                             {
                                 validationResult.ValidationErrors.Add(property.Name + " is required for language: " + lang.Name);
                             }
